@@ -6,6 +6,7 @@ namespace Device.VeldeDor
   using Client.SupplementaryDTO;
   using Client.WsDTO;
   using Exceptions;
+  using Helpers;
   using System;
   using System.Collections.Generic;
   using System.Linq;
@@ -119,7 +120,7 @@ namespace Device.VeldeDor
           DataLogger.Log(this.DeviceType.ToString(), DataDirection.Rx, s);
         });
         PortaClientWs.MessageHandler = this.OnMessage;
-        PortaClientWs.AnswerMode = App.MobileClientA.Value;
+        PortaClientWs.AnswerMode = VeldeDorSafeLazyBrandingValueExtensions.MobileClientAnswerMode.Value;
 
         await PortaClientWs.Connect();
 
@@ -131,7 +132,7 @@ namespace Device.VeldeDor
         {
           try
           {
-            if (!await PortaClientWs.SubscribeCallControl(candidate, App.NotifierChannelIdA, MobileClient.NotifierEventId)) {
+            if (!await PortaClientWs.SubscribeCallControl(candidate, VeldeDorWsClient.Methods.EnableApiNotifications, VeldeDorWsClient.Events.CallControlNotifications)) {
               throw new VeldeDorDeviceException("SubscribeCallControl failed");
             }
 
@@ -164,9 +165,9 @@ namespace Device.VeldeDor
 
         // The supplementary extension list is optional; if it fails the device still connects,
         // with an empty peer list.
-        if (App.ObsoleteExtensionsListA.Value) {
+        if (VeldeDorSafeLazyBrandingValueExtensions.UseSupplementaryClient.Value) {
           try {
-            legacyClient = App.GetSupplementaryClient(cfg.Uri, cfg.OwnerId);
+            legacyClient = VeldeDorSafeLazyBrandingValueExtensions.CreateSupplementaryClient(cfg.Uri, cfg.OwnerId);
             var peersList = await legacyClient.GetExtensionsList(client.SessionId,
               cfg.OwnerId);
             peers = peersList.Select(p => p.ToPeer(this, cfg.OwnerClientId)).ToArray();
@@ -421,9 +422,8 @@ namespace Device.VeldeDor
           // and a NullReferenceException.
           var consultTags = ((VeldeDorCall)heldcall).Tags.FirstOrDefault().Value;
           var inconsultTags = ((VeldeDorCall)call).Tags.FirstOrDefault().Value;
-          // JoinCalls returns a task, so this wraps that task in another one and the outer task
-          // completes without waiting for the join.
-          return Task.FromResult(data.ClientWs.JoinCalls(consultTags.OriginalId, consultTags.Tag, inconsultTags.OriginalId, inconsultTags.Tag));
+          // The join's own task is returned, so a failed join faults TransferComplete.
+          return data.ClientWs.JoinCalls(consultTags.OriginalId, consultTags.Tag, inconsultTags.OriginalId, inconsultTags.Tag);
         }, true);
       }
 
@@ -513,7 +513,7 @@ namespace Device.VeldeDor
 
           // isClickToDial is always false here, so this branch depends only on the setting and on
           // the call not being external.
-          if (App.ClickToDialHackA.Value && !isExternalCall && !isClickToDial)
+          if (VeldeDorSafeLazyBrandingValueExtensions.ClickToDialHack.Value && !isExternalCall && !isClickToDial)
           {
             // Other internal callees get a leading "+", except during the ringing stages of a
             // ClickToDial call.

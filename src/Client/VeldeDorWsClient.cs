@@ -127,7 +127,7 @@ namespace Device.VeldeDor.Client
                 Params = new AnswerWsRequestDto.ParamsDto
                 {
                     TransportId = transportId,
-                    CalleeAnswerMode = Branding.Current.GetString(BrandingKeys.VeldeDorCalleeAnswerMode),
+                    CalleeAnswerMode = AnswerMode,
                     Call = new CallDto
                     {
                         Tag = tag,
@@ -207,7 +207,7 @@ namespace Device.VeldeDor.Client
                         Params = new OriginateAdvancedCallWsRequestDto.ParamsDto
                         {
                             BillId = myNumber,
-                            CalleeAutoPickup = false,
+                            CalleeAutoPickup = "NO",
                             CalleeId = dst,
                             CallerId = myNumber.StripPrefix("billing_identity_", StringComparison.OrdinalIgnoreCase)
                         }
@@ -255,6 +255,7 @@ namespace Device.VeldeDor.Client
 
             foreach (var model in models.CallsList)
             {
+                MessageHandler?.Invoke(new RootCallInfoDto { CallInfo = model });
             }
 
             return models;
@@ -359,7 +360,7 @@ namespace Device.VeldeDor.Client
 
             switch (ObjectExtensions.Cast<Newtonsoft.Json.Linq.JProperty>(dto.Result.First).Name.ToLower())
             {
-                case "callcontrol":
+                case "call":
                     return dto.Result.ToObject<RootCallDto>();
 
                 case "calls_list":

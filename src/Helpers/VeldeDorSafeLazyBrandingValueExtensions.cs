@@ -1,4 +1,5 @@
 using Device.VeldeDor.Client;
+using Device.VeldeDor.Client.Configurations;
 using System;
 using System.Collections.Specialized;
 using UC.Common.Branding;
@@ -33,6 +34,8 @@ namespace Device.VeldeDor.Helpers
 		public static UC.Common.Branding.LazyBrandingValue<string> DefaultSipProxy => _defaultSipProxy;
 		public static UC.Common.Branding.LazyBrandingValue<bool> UseSipProxiesByEnvironment => _useSipProxiesByEnvironment;
 		public static UC.Common.Branding.LazyBrandingValue<NameValueCollection> SipProxiesByEnvironment => _sipProxiesByEnvironment;
+		public static UC.Common.Branding.LazyBrandingValue<string> MobileClientAnswerMode => _mobileClientAnswerMode;
+		public static UC.Common.Branding.LazyBrandingValue<bool> ClickToDialHack => _clickToDialHack;
 
 		/// <summary>
 		/// Optional settings: a missing key yields false or null rather than failing.
@@ -44,5 +47,8 @@ namespace Device.VeldeDor.Helpers
 		private static readonly LazyBrandingValue<string>			_defaultSipProxy = LazyBrandingValue.Optional<string>(bl.H(), null);
 		private static readonly LazyBrandingValue<bool>				_useSipProxiesByEnvironment = LazyBrandingValue.Optional(bl.h(), false);
 		private static readonly LazyBrandingValue<NameValueCollection>	_sipProxiesByEnvironment = LazyBrandingValue.Optional<NameValueCollection>(bl.I(), null);
+
+		private static readonly LazyBrandingValue<string>			_mobileClientAnswerMode = LazyBrandingValue.Optional<string>(BrandingKeys.VeldeDorMobileClientAnswerMode, "CALLEE");
+		private static readonly LazyBrandingValue<bool>				_clickToDialHack = LazyBrandingValue.Optional(BrandingKeys.VeldeDorClickToDialHack, false);
 	}
 }

@@ -32,11 +32,10 @@ namespace Device.VeldeDor.Client.Extensions
             // Falls back to Phone1 when no Uri attribute was found; ToSafeString guards the null
             // case.
             uri = (uri ?? dto.Info.Phone1).ToSafeString();
-            // The prefix is the literal text of the member name, compared case-sensitively, and
-            // added only when absent.
-            if (!uri.StartsWith(nameof(PeerDto.IdSchemeFirstChar)))
+            // The scheme's first character is compared case-sensitively and added only when absent.
+            if (!uri.StartsWith(PeerDto.IdSchemeFirstChar))
             {
-                uri = $"{nameof(PeerDto.IdSchemeFirstChar)}{uri}";
+                uri = $"{PeerDto.IdSchemeFirstChar}{uri}";
             }
 
             PreparedNumber _;
@@ -49,7 +48,7 @@ namespace Device.VeldeDor.Client.Extensions
 
             // Surrounding whitespace is trimmed, so a missing first or last name leaves no stray
             // edge delimiter.
-            return ($"{dto.Info.Firstname}{nameof(AccountInfoResponseDto.FirstNameLastNameDelimiter)}{dto.Info.Lastname}".Trim(), uri, dto.Info.Id);
+            return ($"{dto.Info.Firstname}{AccountInfoResponseDto.FirstNameLastNameDelimiter}{dto.Info.Lastname}".Trim(), uri, dto.Info.Id);
         }
 
         public static Contact CreateContact(this ExtensionListExtendedItemDto s, VeldeDorDevice device, string proxy, out string id)
@@ -59,7 +58,7 @@ namespace Device.VeldeDor.Client.Extensions
             id = s.Extension.AccountId + "ENgA"
                 + proxy;
             return device.CreateContact(new ContactInfo(s.Extension.Id,
-                    string.Join(nameof(ExtensionListExtendedItemDto.FirstNameLastNameDelimiter), s.Extension.Name, s.Extension.LastName))
+                    string.Join(ExtensionListExtendedItemDto.FirstNameLastNameDelimiter, s.Extension.Name, s.Extension.LastName))
             {
                 LastName = s.Extension.LastName,
                 InternalInfo = new ContactInfo.InternalContactInfo()

@@ -6,6 +6,8 @@ namespace Device.VeldeDor.Client.RestDTO
     /// </summary>
     public class AccountInfoResponseDto
     {
+        public const string FirstNameLastNameDelimiter = " ";
+
         /// <summary>
         /// Null when the response has no "account_info" member, so callers must check it before
         /// reading any field.
@@ -15,6 +17,11 @@ namespace Device.VeldeDor.Client.RestDTO
 
         public class AttributeDto
         {
+            /// <summary>
+            /// Its name is the attribute name that holds the account's number.
+            /// </summary>
+            public const string Uri = nameof(Uri);
+
             /// <summary>
             /// The JSON name says "effective"; the separate "values" member below keeps whatever
             /// the JSON sends, and neither array is merged into the other here.

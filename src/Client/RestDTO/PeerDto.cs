@@ -9,6 +9,8 @@ namespace Device.VeldeDor.Client.RestDTO
     /// </summary>
     public class PeerDto
     {
+        public const string IdSchemeFirstChar = "+";
+
         [JsonProperty("companyname", NullValueHandling = NullValueHandling.Ignore)]
         public string CompanyName { get; set; }
 

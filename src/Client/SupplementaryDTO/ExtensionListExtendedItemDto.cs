@@ -8,6 +8,8 @@ namespace Device.VeldeDor.Client.SupplementaryDTO
     /// </summary>
     public class ExtensionListExtendedItemDto
     {
+        public const string FirstNameLastNameDelimiter = " ";
+
         /// <summary>
         /// Uses the nested item type from ExtensionsListDto in the RestDTO namespace.
         /// </summary>
