@@ -1,0 +1,50 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using UC.Common.Device;
+using UC.Common.Device.Features;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Device.VeldeDor.Tests
+{
+    /// <summary>Loads devices against the platform stand-in, as the host does, and waits on them.</summary>
+    internal static class PlatformHelper
+    {
+        public const string Url80 = "https://localhost:8445";
+        public const string Url60 = "https://localhost:8446";
+
+        public static async Task<VeldeDorDevice> Load(string login, string extension = null, string host = Url80, string password = null)
+        {
+            TestBranding.Load();
+            var device = new VeldeDorDevice();
+            var reported = new TaskCompletionSource<bool>();
+            device.ReadyStateChanged += (_, __) => reported.TrySetResult(device.IsReady);
+            await device.Load(new DeviceLoadInfo { Host = host, Username = login, Password = password ?? login + "-secret", Extension = extension });
+            await Task.WhenAny(reported.Task, Task.Delay(30000));
+            return device;
+        }
+
+        public static ITelephonyFeature Telephony(this VeldeDorDevice device) => (ITelephonyFeature)device.GetFeature(FeatureType.Telephony);
+
+        /// <summary>Polls until the device has a call in the state, and returns it.</summary>
+        public static Task<Call> CallIn(this VeldeDorDevice device, CallState state) =>
+            Until(() => device.Telephony().CallHub.Calls.FirstOrDefault(c => c.CallState == state));
+
+        public static Task NoCalls(this VeldeDorDevice device) =>
+            Until(() => device.Telephony().CallHub.Calls.Length == 0 ? "none" : null);
+
+        public static async Task<T> Until<T>(Func<T> probe) where T : class
+        {
+            for (var i = 0; i < 200; i++)
+            {
+                var found = probe();
+                if (found != null)
+                    return found;
+                await Task.Delay(50);
+            }
+            throw new TimeoutException("The awaited state did not come.");
+        }
+    }
+}
