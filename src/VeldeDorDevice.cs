@@ -371,7 +371,7 @@ namespace Device.VeldeDor
         // completes as soon as any one of them finishes. Failures on the other legs are not
         // observed.
         return this.Device.KeepAliveDataLocked.ReaderLock(
-          async data => await Task.WhenAny(((VeldeDorCall)call).Tags.Select(
+          async data => await Task.WhenAny(((VeldeDorCall)call).Tags.ToArray().Select(
             (kv) => data.ClientWs.Answer(kv.Value.OriginalId, kv.Value.Tag,
               kv.Value.TransportId))), true);
       }
@@ -379,7 +379,7 @@ namespace Device.VeldeDor
       public override Task Hangup(Call call)
       {
         return this.Device.KeepAliveDataLocked.ReaderLock(
-          async data => await Task.WhenAny(((VeldeDorCall)call).Tags.Select(
+          async data => await Task.WhenAny(((VeldeDorCall)call).Tags.ToArray().Select(
             (kv) => data.ClientWs.Hangup(kv.Value.OriginalId, kv.Value.Tag,
               kv.Value.TransportId))), true);
       }
@@ -387,7 +387,7 @@ namespace Device.VeldeDor
       public override Task Hold(Call call)
       {
         return this.Device.KeepAliveDataLocked.ReaderLock(
-          async data => await Task.WhenAny(((VeldeDorCall)call).Tags.Select(
+          async data => await Task.WhenAny(((VeldeDorCall)call).Tags.ToArray().Select(
             (kv) => data.ClientWs.Hold(kv.Value.OriginalId, kv.Value.Tag,
               kv.Value.TransportId))), true);
       }
@@ -395,7 +395,7 @@ namespace Device.VeldeDor
       protected override Task InnerUnhold(Call call)
       {
         return this.Device.KeepAliveDataLocked.ReaderLock(
-          async data => await Task.WhenAny(((VeldeDorCall)call).Tags.Select(
+          async data => await Task.WhenAny(((VeldeDorCall)call).Tags.ToArray().Select(
             (kv) => data.ClientWs.Unhold(kv.Value.OriginalId, kv.Value.Tag,
               kv.Value.TransportId))), true);
       }
@@ -410,7 +410,7 @@ namespace Device.VeldeDor
         // Unlike the other commands, transfer waits for every leg, so a failure on any leg faults
         // the task.
         return this.Device.KeepAliveDataLocked.ReaderLock(
-          async data => await Task.WhenAll(((VeldeDorCall)call).Tags
+          async data => await Task.WhenAll(((VeldeDorCall)call).Tags.ToArray()
             .Select((kv) => data.ClientWs.TransferCall(kv.Value.OriginalId,
               kv.Value.Tag, kv.Value.TransportId, destination.ToString()))), true);
       }

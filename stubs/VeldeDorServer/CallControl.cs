@@ -161,7 +161,7 @@ public partial class Platform
                     break;
                 case "join_calls":
                     var (to, joining) = FindLeg(p["to_call"]);
-                    if (to == null)
+                    if (to == null || to == leg)
                         return Error(cseq, "Server.CallControl.CallNotFound", "No such call to join");
                     // The joining party's legs end; its two other parties are joined in the first call.
                     var first = Other(leg, party);

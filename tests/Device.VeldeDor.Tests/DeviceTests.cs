@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Device.VeldeDor.Client.Exceptions;
 using UC.Common.Contacts;
 using UC.Common.Device;
 using UC.Common.Device.Features;
@@ -35,6 +36,9 @@ namespace Device.VeldeDor.Tests
                 await bob.Telephony().Answer(incoming);
                 await alice.CallIn(CallState.Connected);
                 await bob.CallIn(CallState.Connected);
+                var late = await PlatformHelper.Load("alice", "201");
+                await late.CallIn(CallState.Connected);
+                await late.Unload();
                 await Task.Delay(1100);
 
                 await alice.Telephony().Hold(outgoing);
@@ -58,6 +62,139 @@ namespace Device.VeldeDor.Tests
             {
                 await alice.Unload();
                 await bob.Unload();
+            }
+        }
+
+        [Theory]
+        [InlineData(PlatformHelper.Url80)]
+        [InlineData(PlatformHelper.Url60)]
+        public async Task DeviceConnectsAtEitherApiAndCallsAnOutsideNumberWithoutPlus(string host)
+        {
+            var alice = await PlatformHelper.Load("alice", "201", host);
+            try
+            {
+                Assert.True(alice.IsReady);
+                await alice.Telephony().MakeCallAsync(Number("+4930123456"));
+
+                var call = await alice.CallIn(CallState.Connected);
+                Assert.Equal(("201", "4930123456"), (call.Caller.Tel, call.Called.Tel));
+                await alice.Telephony().Hangup(call);
+                await alice.NoCalls();
+            }
+            finally
+            {
+                await alice.Unload();
+            }
+        }
+
+        [Fact]
+        public async Task WrongPasswordReportsFailed()
+        {
+            var alice = await PlatformHelper.Load("alice", password: "wrong");
+            var state = (alice.IsReady, alice.HookState);
+            await alice.Unload();
+
+            Assert.Equal((false, HookState.Failed), state);
+        }
+
+        [Fact]
+        public async Task PeersComeFromTheContactList()
+        {
+            var bob = await PlatformHelper.Load("bob", "202");
+            try
+            {
+                var peers = await ((IPeerFeature)bob.GetFeature(FeatureType.PeerFeature)).FetchPeers();
+
+                Assert.Equal(new[] { ("201", "Alice", "alice@example.com"), ("202", "Bob", "bob@example.com"), ("203", "Carol", "carol@example.com") },
+                    peers.Select(p => (p.Contact.Tel, p.Contact.Name, p.Email)));
+            }
+            finally
+            {
+                await bob.Unload();
+            }
+        }
+
+        private static async Task<(VeldeDorDevice, VeldeDorDevice, VeldeDorDevice, Call, Call)> AliceTalksToBob()
+        {
+            var alice = await PlatformHelper.Load("alice", "201");
+            var bob = await PlatformHelper.Load("bob", "202");
+            var carol = await PlatformHelper.Load("carol", "203");
+            await alice.Telephony().MakeCallAsync(Number("202"));
+            var incoming = await bob.CallIn(CallState.LocalRinging);
+            await bob.Telephony().Answer(incoming);
+            return (alice, bob, carol, await alice.CallIn(CallState.Connected), await bob.CallIn(CallState.Connected));
+        }
+
+        [Fact]
+        public async Task BlindTransferHandsTheCallerToTheNewCallee()
+        {
+            var (alice, bob, carol, aliceCall, bobCall) = await AliceTalksToBob();
+            try
+            {
+                await bob.Telephony().TransferBlind(bobCall, Number("203"), null);
+
+                await bob.NoCalls();
+                var ringing = await carol.CallIn(CallState.LocalRinging);
+                Assert.Equal("201", ringing.Caller.Tel);
+                await carol.Telephony().Answer(ringing);
+                var connected = await alice.CallIn(CallState.Connected);
+                Assert.Equal("203", connected.Called.Tel);
+                await alice.Telephony().Hangup(connected);
+                await carol.NoCalls();
+            }
+            finally
+            {
+                await Task.WhenAll(alice.Unload(), bob.Unload(), carol.Unload());
+            }
+        }
+
+        [Fact]
+        public async Task TransferCompleteJoinsTheHeldCallerWithTheNewCallee()
+        {
+            var (alice, bob, carol, aliceCall, bobCall) = await AliceTalksToBob();
+            try
+            {
+                await bob.Telephony().Hold(bobCall);
+                await bob.CallIn(CallState.Held);
+                await bob.Telephony().MakeCallAsync(Number("203"));
+                await carol.Telephony().Answer(await carol.CallIn(CallState.LocalRinging));
+                var consult = await bob.CallIn(CallState.Connected);
+
+                await Assert.ThrowsAsync<PortaClientException>(() => bob.Telephony().TransferComplete(bobCall, bobCall));
+                await bob.Telephony().TransferComplete(bobCall, consult);
+
+                await bob.NoCalls();
+                var joined = await PlatformHelper.Until(() => alice.Telephony().CallHub.Calls.FirstOrDefault(c => c.CallState == CallState.Connected && c.Called.Tel == "203"));
+                var carolCall = await PlatformHelper.Until(() => carol.Telephony().CallHub.Calls.FirstOrDefault(c => c.CallState == CallState.Connected && c.Caller.Tel == "201"));
+                Assert.Single(carol.Telephony().CallHub.Calls);
+                await carol.Telephony().Hangup(carolCall);
+                await alice.NoCalls();
+            }
+            finally
+            {
+                await Task.WhenAll(alice.Unload(), bob.Unload(), carol.Unload());
+            }
+        }
+
+        [Fact]
+        public async Task HistoryNormalisesNumbersDropsRepeatedIncomingAndMarksUnanswered()
+        {
+            var carol = await PlatformHelper.Load("carol", "203");
+            try
+            {
+                var items = (await ((ICallHistoryFeature)carol.GetFeature(FeatureType.CallHistory)).FetchCallHistory())
+                    .Where(i => int.Parse(i.Id) < 1000).ToDictionary(i => i.Id);
+
+                Assert.Equal(new[] { "1", "2", "4", "5" }, items.Keys.OrderBy(k => k));
+                Assert.Equal(Call.UnknownNumber, items["1"].CallerContact.Tel);
+                Assert.Equal(Call.UnknownNumber, items["2"].CallerContact.Tel);
+                Assert.Equal(("+4930123456789", "Carol", true, TimeSpan.FromMinutes(4)),
+                    (items["4"].CallerContact.Tel, items["4"].CalledContact.Name, items["4"].IsAnswered, items["4"].Duration));
+                Assert.Equal((CallDirection.Outgoing, "4930123456", false), (items["5"].Direction, items["5"].CalledContact.Tel, items["5"].IsAnswered));
+            }
+            finally
+            {
+                await carol.Unload();
             }
         }
     }

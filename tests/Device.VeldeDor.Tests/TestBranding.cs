@@ -15,6 +15,9 @@ namespace Device.VeldeDor.Tests
             {
                 if (loaded)
                     return;
+                // As a host does: WebSocketSharp blocks pool threads (Ping, IsAlive), and Mono adds
+                // new ones slowly.
+                System.Threading.ThreadPool.SetMinThreads(64, 64);
                 Branding.Load(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "branding.json"));
                 loaded = true;
             }
