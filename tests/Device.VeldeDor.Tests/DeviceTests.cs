@@ -60,8 +60,7 @@ namespace Device.VeldeDor.Tests
             }
             finally
             {
-                await alice.Unload();
-                await bob.Unload();
+                await PlatformHelper.Close(alice, bob);
             }
         }
 
@@ -83,7 +82,7 @@ namespace Device.VeldeDor.Tests
             }
             finally
             {
-                await alice.Unload();
+                await PlatformHelper.Close(alice);
             }
         }
 
@@ -110,7 +109,7 @@ namespace Device.VeldeDor.Tests
             }
             finally
             {
-                await bob.Unload();
+                await PlatformHelper.Close(bob);
             }
         }
 
@@ -144,7 +143,7 @@ namespace Device.VeldeDor.Tests
             }
             finally
             {
-                await Task.WhenAll(alice.Unload(), bob.Unload(), carol.Unload());
+                await PlatformHelper.Close(alice, bob, carol);
             }
         }
 
@@ -172,7 +171,7 @@ namespace Device.VeldeDor.Tests
             }
             finally
             {
-                await Task.WhenAll(alice.Unload(), bob.Unload(), carol.Unload());
+                await PlatformHelper.Close(alice, bob, carol);
             }
         }
 
@@ -194,7 +193,7 @@ namespace Device.VeldeDor.Tests
             }
             finally
             {
-                await carol.Unload();
+                await PlatformHelper.Close(carol);
             }
         }
     }

@@ -26,6 +26,15 @@ namespace Device.VeldeDor.Tests
             return device;
         }
 
+        /// <summary>Hangs up what the devices still have, so that no call outlives its test, and unloads them.</summary>
+        public static async Task Close(params VeldeDorDevice[] devices)
+        {
+            foreach (var device in devices)
+                foreach (var call in device.Telephony().CallHub.Calls)
+                    await device.Telephony().Hangup(call);
+            await Task.WhenAll(devices.Select(d => d.Unload()));
+        }
+
         public static ITelephonyFeature Telephony(this VeldeDorDevice device) => (ITelephonyFeature)device.GetFeature(FeatureType.Telephony);
 
         /// <summary>Polls until the device has a call in the state, and returns it.</summary>
