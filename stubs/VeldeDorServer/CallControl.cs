@@ -136,6 +136,8 @@ public partial class Platform
                 return Error(cseq, "Server.CallControl.CallNotFound", "No such call");
             switch (method)
             {
+                case "answer_call" when (string)p["callee_answer_mode"] is not ("CALLEE" or "TRANSFEROR"):
+                    return Error(cseq, "Server.CallControl.InvalidAnswerMode", "callee_answer_mode must be CALLEE or TRANSFEROR");
                 case "answer_call":
                     leg.Connected = DateTime.UtcNow;
                     SetState(leg, "InProgress", outbox);

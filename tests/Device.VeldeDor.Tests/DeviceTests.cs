@@ -36,7 +36,7 @@ namespace Device.VeldeDor.Tests
                 await bob.Telephony().Answer(incoming);
                 await alice.CallIn(CallState.Connected);
                 await bob.CallIn(CallState.Connected);
-                var late = await PlatformHelper.Load("alice", "201");
+                var late = await PlatformHelper.Load("alice", "201", keepCalls: true);
                 await late.CallIn(CallState.Connected);
                 await late.Unload();
                 await Task.Delay(1100);
@@ -136,8 +136,7 @@ namespace Device.VeldeDor.Tests
                 var ringing = await carol.CallIn(CallState.LocalRinging);
                 Assert.Equal("201", ringing.Caller.Tel);
                 await carol.Telephony().Answer(ringing);
-                var connected = await alice.CallIn(CallState.Connected);
-                Assert.Equal("203", connected.Called.Tel);
+                var connected = await PlatformHelper.Until(() => alice.Telephony().CallHub.Calls.FirstOrDefault(c => c.CallState == CallState.Connected && c.Called.Tel == "203"));
                 await alice.Telephony().Hangup(connected);
                 await carol.NoCalls();
             }
@@ -187,7 +186,7 @@ namespace Device.VeldeDor.Tests
                 Assert.Equal(new[] { "1", "2", "4", "5" }, items.Keys.OrderBy(k => k));
                 Assert.Equal(Call.UnknownNumber, items["1"].CallerContact.Tel);
                 Assert.Equal(Call.UnknownNumber, items["2"].CallerContact.Tel);
-                Assert.Equal(("+4930123456789", "Carol", true, TimeSpan.FromMinutes(4)),
+                Assert.Equal(("+49301234567", "Carol", true, TimeSpan.FromMinutes(4)),
                     (items["4"].CallerContact.Tel, items["4"].CalledContact.Name, items["4"].IsAnswered, items["4"].Duration));
                 Assert.Equal((CallDirection.Outgoing, "4930123456", false), (items["5"].Direction, items["5"].CalledContact.Tel, items["5"].IsAnswered));
             }

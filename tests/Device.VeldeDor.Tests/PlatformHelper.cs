@@ -15,7 +15,8 @@ namespace Device.VeldeDor.Tests
         public const string Url80 = "https://localhost:8445";
         public const string Url60 = "https://localhost:8446";
 
-        public static async Task<VeldeDorDevice> Load(string login, string extension = null, string host = Url80, string password = null)
+        /// <summary>Loads the device and, unless told to keep them, hangs up the calls that an earlier run left.</summary>
+        public static async Task<VeldeDorDevice> Load(string login, string extension = null, string host = Url80, string password = null, bool keepCalls = false)
         {
             TestBranding.Load();
             var device = new VeldeDorDevice();
@@ -23,6 +24,11 @@ namespace Device.VeldeDor.Tests
             device.ReadyStateChanged += (_, __) => reported.TrySetResult(device.IsReady);
             await device.Load(new DeviceLoadInfo { Host = host, Username = login, Password = password ?? login + "-secret", Extension = extension });
             await Task.WhenAny(reported.Task, Task.Delay(30000));
+            if (!keepCalls && device.Telephony().CallHub.Calls.Length > 0)
+            {
+                await Hangup(device);
+                await device.NoCalls();
+            }
             return device;
         }
 
@@ -30,9 +36,14 @@ namespace Device.VeldeDor.Tests
         public static async Task Close(params VeldeDorDevice[] devices)
         {
             foreach (var device in devices)
-                foreach (var call in device.Telephony().CallHub.Calls)
-                    await device.Telephony().Hangup(call);
+                await Hangup(device);
             await Task.WhenAll(devices.Select(d => d.Unload()));
+        }
+
+        private static async Task Hangup(VeldeDorDevice device)
+        {
+            foreach (var call in device.Telephony().CallHub.Calls)
+                await device.Telephony().Hangup(call);
         }
 
         public static ITelephonyFeature Telephony(this VeldeDorDevice device) => (ITelephonyFeature)device.GetFeature(FeatureType.Telephony);
