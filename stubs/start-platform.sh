@@ -12,7 +12,7 @@ cert="$server/cert"
 
 if [ ! -f "$cert/cert.pem" ]; then
   mkdir -p "$cert"
-  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj /CN=localhost \
+  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=localhost/O=VeldeDorServer $(date +%s%N)" \
     -addext "subjectAltName=DNS:localhost,IP:127.0.0.1" -addext "basicConstraints=critical,CA:TRUE" \
     -keyout "$cert/key.pem" -out "$cert/cert.pem" 2>/dev/null
 fi
