@@ -1,6 +1,5 @@
 // The platform stand-in's state and rules: accounts, sessions, call records and live calls.
 using System.Globalization;
-using System.Net.WebSockets;
 using System.Text;
 using System.Text.Json.Nodes;
 using az;

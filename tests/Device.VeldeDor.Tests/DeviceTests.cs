@@ -136,7 +136,7 @@ namespace Device.VeldeDor.Tests
                 var ringing = await carol.CallIn(CallState.LocalRinging);
                 Assert.Equal("201", ringing.Caller.Tel);
                 await carol.Telephony().Answer(ringing);
-                var connected = await PlatformHelper.Until(() => alice.Telephony().CallHub.Calls.FirstOrDefault(c => c.CallState == CallState.Connected && c.Called.Tel == "203"));
+                var connected = await alice.CallIn(CallState.Connected, c => c.Called.Tel == "203");
                 await alice.Telephony().Hangup(connected);
                 await carol.NoCalls();
             }
@@ -162,8 +162,8 @@ namespace Device.VeldeDor.Tests
                 await bob.Telephony().TransferComplete(bobCall, consult);
 
                 await bob.NoCalls();
-                var joined = await PlatformHelper.Until(() => alice.Telephony().CallHub.Calls.FirstOrDefault(c => c.CallState == CallState.Connected && c.Called.Tel == "203"));
-                var carolCall = await PlatformHelper.Until(() => carol.Telephony().CallHub.Calls.FirstOrDefault(c => c.CallState == CallState.Connected && c.Caller.Tel == "201"));
+                await alice.CallIn(CallState.Connected, c => c.Called.Tel == "203");
+                var carolCall = await carol.CallIn(CallState.Connected, c => c.Caller.Tel == "201");
                 Assert.Single(carol.Telephony().CallHub.Calls);
                 await carol.Telephony().Hangup(carolCall);
                 await alice.NoCalls();

@@ -48,9 +48,9 @@ namespace Device.VeldeDor.Tests
 
         public static ITelephonyFeature Telephony(this VeldeDorDevice device) => (ITelephonyFeature)device.GetFeature(FeatureType.Telephony);
 
-        /// <summary>Polls until the device has a call in the state, and returns it.</summary>
-        public static Task<Call> CallIn(this VeldeDorDevice device, CallState state) =>
-            Until(() => device.Telephony().CallHub.Calls.FirstOrDefault(c => c.CallState == state));
+        /// <summary>Polls until the device has a call in the state (and matching also, if given), and returns it.</summary>
+        public static Task<Call> CallIn(this VeldeDorDevice device, CallState state, Func<Call, bool> also = null) =>
+            Until(() => device.Telephony().CallHub.Calls.FirstOrDefault(c => c.CallState == state && (also == null || also(c))));
 
         public static Task NoCalls(this VeldeDorDevice device) =>
             Until(() => device.Telephony().CallHub.Calls.Length == 0 ? "none" : null);
