@@ -18,7 +18,7 @@ if [ ! -f "$cert/cert.pem" ]; then
 fi
 cert-sync --user "$cert/cert.pem" >/dev/null
 
-answers() { curl -s -o /dev/null --cacert "$cert/cert.pem" "https://localhost:$port/"; }
+answers() { curl -sk -o /dev/null "https://localhost:$port/"; }
 if answers; then
   echo "platform stand-in already answers on port $port"
   exit 0

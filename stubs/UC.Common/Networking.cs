@@ -1,3 +1,4 @@
+// Part of the plain stand-in for the host's framework (UC.Common), which is not available here.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;

@@ -1,3 +1,6 @@
+// Part of the plain stand-in for the host's framework (UC.Common), which is not available here.
+// Sign-in service: a plain stand-in. The host's own sign-in stores the token it got; this keeps
+// what the host stored and hands it on, and talks to no sign-in server.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -5,8 +8,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 
-// Sign-in service: a plain stand-in. The host's own sign-in stores the token it got; this keeps
-// what the host stored and hands it on, and talks to no sign-in server.
 namespace UC.Common.OAuth
 {
     public class OAuthToken
