@@ -10,6 +10,12 @@ port=${1:-8445}
 api=${2:-80}
 cert="$server/cert"
 
+answers() { curl -sk -o /dev/null "https://localhost:$port/"; }
+if answers; then
+  echo "platform stand-in already answers on port $port"
+  exit 0
+fi
+
 if [ ! -f "$cert/cert.pem" ]; then
   mkdir -p "$cert"
   openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=localhost/O=VeldeDorServer $(date +%s%N)" \
@@ -17,12 +23,6 @@ if [ ! -f "$cert/cert.pem" ]; then
     -keyout "$cert/key.pem" -out "$cert/cert.pem" 2>/dev/null
 fi
 cert-sync --user "$cert/cert.pem" >/dev/null
-
-answers() { curl -sk -o /dev/null "https://localhost:$port/"; }
-if answers; then
-  echo "platform stand-in already answers on port $port"
-  exit 0
-fi
 
 dotnet build "$server/VeldeDorServer.csproj" -c Release -o "$server/bin/run" -v q -nologo >/dev/null
 nohup dotnet "$server/bin/run/VeldeDorServer.dll" --port "$port" --api "$api" \
