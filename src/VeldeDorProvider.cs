@@ -23,7 +23,7 @@ namespace Device.VeldeDor
 {
 	/// <summary>
 	/// Supplies user, device and policy data for the billing platform, resolving each account once
-	/// per process and reusing the cached result.
+	/// per process and password and reusing the cached result.
 	/// </summary>
 	public class VeldeDorProvider : IProfileProvider, IPolicyProvider
 	{
@@ -52,12 +52,6 @@ namespace Device.VeldeDor
 		public const string VeldeDorProxyString		    = "VeldeDorProxyString";
 		public const string VeldeDorTeamsAddonString    = "VeldeDorTeamsAddonString";
 
-		/// <summary>
-		/// Shared across all users and overwritten by every uncached lookup, so a cached user can
-		/// read another user's session environment.
-		/// </summary>
-		private SessionDataResponseDto _veldeDorSessionDataDto;
-
 		public Task ChangePassword(LoginCredentials creds, string oldPassword, string newPassword)
 		{
 			throw new NotImplementedException();
@@ -75,11 +69,13 @@ namespace Device.VeldeDor
 			public string Extension { get; set; }
 			public string Email { get; set; }
 			public string PrimaryGroupName { get; set; }
+			public string Password { get; set; }
+			public SessionDataResponseDto SessionData { get; set; }
 		}
 
 		/// <summary>
-		/// Returns the cached view model when present; otherwise signs in, reads the account and
-		/// its extension, and caches the result only on success.
+		/// Returns the cached view model when present for the same password; otherwise signs in, reads
+		/// the account, its session data and its extension, and caches the result only on success.
 		/// </summary>
 		private async Task<AccountInfoViewModel> GetAccountInfo(LoginCredentials d)
 		{
@@ -90,23 +86,23 @@ namespace Device.VeldeDor
 				AccountInfoViewModel v;
 				// Checked inside the lock so a waiter that queued behind the first lookup gets its
 				// result instead of fetching again.
-				if (_cacheUserInfoResolver.TryGetValue(uniqueIdPrefix, out v))
+				if (_cacheUserInfoResolver.TryGetValue(uniqueIdPrefix, out v) && v.Password == d.Password)
 					return v;
 
 				try
 				{
 					using (var restClient = await VeldeDorRestClient.Create(d.Username, d.Password, d.Server, null))
 					{
-						_veldeDorSessionDataDto = await restClient.GetSessionData();
+						var veldeDorSessionDataDto = await restClient.GetSessionData();
 						var accoutInfo = await restClient.GetAccountInfo();
 
 						// Branding chooses where the extension comes from: the supplementary
 						// service, or the peers contact list.
 						if (VeldeDorSafeLazyBrandingValueExtensions.UseSupplementaryClient.Value)
 						{
-							using (var supClient = VeldeDorSafeLazyBrandingValueExtensions.CreateSupplementaryClient(restClient.BaseUrl, _veldeDorSessionDataDto.IEnv.ToString()))
+							using (var supClient = VeldeDorSafeLazyBrandingValueExtensions.CreateSupplementaryClient(restClient.BaseUrl, veldeDorSessionDataDto.IEnv.ToString()))
 							{
-								var extensions = await supClient.GetExtensionsList(restClient.SessionId, _veldeDorSessionDataDto.IEnv.ToString(),
+								var extensions = await supClient.GetExtensionsList(restClient.SessionId, veldeDorSessionDataDto.IEnv.ToString(),
 									accoutInfo.Info.Id);
 								// Extension, email and group stay null when no entry matches this
 								// account id.
@@ -141,6 +137,8 @@ namespace Device.VeldeDor
 							};
 						}
 
+						v.Password = d.Password;
+						v.SessionData = veldeDorSessionDataDto;
 						_cacheUserInfoResolver[uniqueIdPrefix] = v;
 						return v;
 					}
@@ -178,9 +176,8 @@ namespace Device.VeldeDor
 		public async Task<DeviceProfile[]> GetDeviceProfiles(LoginCredentials credentials)
 		{
 			var viewModel = await GetAccountInfo(credentials);
-			// Read after the lookup has set the session field; a cached lookup leaves whatever
-			// value it last held.
-			var veldeDorEnvString = _veldeDorSessionDataDto.IEnv.ToString();
+			// The session data of this account's own lookup, cached with it.
+			var veldeDorEnvString = viewModel.SessionData.IEnv.ToString();
 			var extensionString = (viewModel.Extension ?? bl.aM());
 			var returnArray = new List<DeviceProfile>();
 
@@ -243,7 +240,7 @@ namespace Device.VeldeDor
 		public async Task<UserProfile> GetUserProfile(LoginCredentials credentials)
 		{
 			var viewModel = await GetAccountInfo(credentials);
-			var veldeDorEnvString = _veldeDorSessionDataDto.IEnv.ToString();
+			var veldeDorEnvString = viewModel.SessionData.IEnv.ToString();
 			var internalSipProxy = CheckIfBrandingParameterExists(veldeDorEnvString);
 
 			var (name, externalTel, accountId) = DtoExtensions.GetNameAndNumberAndId(viewModel.AccountInfo);

@@ -9,7 +9,7 @@ namespace VeldeDorServer;
 public class Account
 {
     public string Id, Password, Firstname, Lastname, Email, Phone1, ExtensionId, ExtensionName, PrimaryGroup, H323Password, DefaultExtensionUri;
-    public long IAccount;
+    public long IAccount, IEnv;
     public string[] Addons;
 }
 
@@ -35,7 +35,7 @@ public partial class Platform
                 Firstname = (string)a["firstname"], Lastname = (string)a["lastname"], Email = (string)a["email"],
                 Phone1 = (string)a["phone1"], ExtensionId = (string)a["extension_id"], ExtensionName = (string)a["extension_name"],
                 PrimaryGroup = (string)a["primary_group"], H323Password = (string)a["h323_password"],
-                DefaultExtensionUri = (string)a["default_extension_uri"],
+                DefaultExtensionUri = (string)a["default_extension_uri"], IEnv = (long?)a["i_env"] ?? (long)environment["i_env"],
                 Addons = a["addons"]?.AsArray().Select(x => (string)x).ToArray() ?? Array.Empty<string>()
             });
         foreach (var x in data["xdrs"].AsArray())
@@ -76,7 +76,7 @@ public partial class Platform
             {
                 case "Session/get_session_data":
                     return (new JsonObject {
-                        ["session_id"] = sessionId, ["i_env"] = environment["i_env"].DeepClone(), ["env_name"] = (string)environment["name"],
+                        ["session_id"] = sessionId, ["i_env"] = me.IEnv, ["env_name"] = (string)environment["name"],
                         ["realm"] = (string)environment["realm"], ["user"] = me.Id, ["language"] = "en", ["tz"] = "UTC"
                     }, false);
                 case "Account/get_account_info":
@@ -172,7 +172,7 @@ public partial class Platform
         var subject = (string)JsonNode.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(payload)))?["sub"];
         var a = accounts.FirstOrDefault(x => x.Id == subject);
         return a == null ? null : new JsonObject {
-            ["i_env"] = environment["i_env"].DeepClone(), ["i_account"] = a.IAccount, ["i_customer"] = ICustomer, ["account_id"] = a.Id,
+            ["i_env"] = a.IEnv, ["i_account"] = a.IAccount, ["i_customer"] = ICustomer, ["account_id"] = a.Id,
             ["addon_products"] = new JsonArray(a.Addons.Select(x => (JsonNode)x).ToArray()),
             ["credentials"] = new JsonObject { ["webLogin"] = a.Id, ["webPassword"] = a.Password }
         };

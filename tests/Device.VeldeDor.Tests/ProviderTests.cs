@@ -38,7 +38,8 @@ namespace Device.VeldeDor.Tests
 
             Assert.Equal(new[] { ("aN", DeviceType.Cisco), ("an", DeviceType.H323), ("ao", DeviceType.Teams) }, alice.Select(p => (p.Id, p.DeviceType)));
             Assert.Equal(("alice", "alice-h323", "sip.localhost", 5061), (alice[1].Username, alice[1].Password, alice[1].Server, alice[1].Port));
-            Assert.Equal(("202", "3"), (bob.Single().Extension, bob.Single().CustomData["c"]));
+            Assert.Equal(("202", "4"), (bob.Single().Extension, bob.Single().CustomData["c"]));
+            Assert.Equal("3", (await provider.GetDeviceProfiles(Credentials("alice")))[0].CustomData["c"]);
         }
 
         [Theory]
@@ -46,7 +47,9 @@ namespace Device.VeldeDor.Tests
         [InlineData("nobody", "secret")]
         public async Task BadCredentialsFailAuthoritatively(string login, string password)
         {
-            var e = await Assert.ThrowsAsync<AuthoritiveFailureException>(() => new VeldeDorProvider().GetUserProfile(Credentials(login, password)));
+            var provider = new VeldeDorProvider();
+            await provider.GetUserProfile(Credentials("alice"));
+            var e = await Assert.ThrowsAsync<AuthoritiveFailureException>(() => provider.GetUserProfile(Credentials(login, password)));
 
             Assert.Equal(AuthoritiveFailureException.FailureType.BadCredentials, e.Type);
         }
