@@ -128,6 +128,7 @@ namespace Device.VeldeDor
         // succeeds is kept and every failure is swallowed, so only total failure stops the
         // keep-alive.
         var clientCandidates = Enum.GetValues(typeof(VeldeDorWsClient.ApiVersion)).Cast<VeldeDorWsClient.ApiVersion>().OrderByDescending(r => r);
+        this.apiVersion = null;
         foreach (var candidate in clientCandidates)
         {
           try
@@ -136,9 +137,8 @@ namespace Device.VeldeDor
               throw new VeldeDorDeviceException("SubscribeCallControl failed");
             }
 
-            // apiVersion lives on the device, not on DeviceData, so a version found on an earlier
-            // connect stays set and the check below passes even if no candidate succeeds this
-            // time.
+            // apiVersion lives on the device, not on DeviceData; it is cleared before the loop, so
+            // a version found on an earlier connect cannot pass the check below.
             this.apiVersion = candidate;
             break;
           }
@@ -289,7 +289,8 @@ namespace Device.VeldeDor
       }
       public void Dispose()
       {
-        // Only the REST and supplementary clients are disposed here.
+        // The websocket is closed too, so a replaced session hears no more call updates.
+        ClientWs?.Dispose();
         ExtensionsClient?.Dispose();
         this.Client?.Dispose();
       }
@@ -368,10 +369,10 @@ namespace Device.VeldeDor
       protected override Task InnerAnswer(Call call, DialingEndpoint dialingEndpoint)
       {
         // Each call can carry several legs keyed by tag; the command goes to every leg and
-        // completes as soon as any one of them finishes. Failures on the other legs are not
-        // observed.
+        // completes as soon as any one of them finishes, failing if that leg failed. Failures on
+        // the other legs are not observed.
         return this.Device.KeepAliveDataLocked.ReaderLock(
-          async data => await Task.WhenAny(((VeldeDorCall)call).Tags.ToArray().Select(
+          async data => await await Task.WhenAny(((VeldeDorCall)call).Tags.ToArray().Select(
             (kv) => data.ClientWs.Answer(kv.Value.OriginalId, kv.Value.Tag,
               kv.Value.TransportId))), true);
       }
@@ -379,7 +380,7 @@ namespace Device.VeldeDor
       public override Task Hangup(Call call)
       {
         return this.Device.KeepAliveDataLocked.ReaderLock(
-          async data => await Task.WhenAny(((VeldeDorCall)call).Tags.ToArray().Select(
+          async data => await await Task.WhenAny(((VeldeDorCall)call).Tags.ToArray().Select(
             (kv) => data.ClientWs.Hangup(kv.Value.OriginalId, kv.Value.Tag,
               kv.Value.TransportId))), true);
       }
@@ -387,7 +388,7 @@ namespace Device.VeldeDor
       public override Task Hold(Call call)
       {
         return this.Device.KeepAliveDataLocked.ReaderLock(
-          async data => await Task.WhenAny(((VeldeDorCall)call).Tags.ToArray().Select(
+          async data => await await Task.WhenAny(((VeldeDorCall)call).Tags.ToArray().Select(
             (kv) => data.ClientWs.Hold(kv.Value.OriginalId, kv.Value.Tag,
               kv.Value.TransportId))), true);
       }
@@ -395,7 +396,7 @@ namespace Device.VeldeDor
       protected override Task InnerUnhold(Call call)
       {
         return this.Device.KeepAliveDataLocked.ReaderLock(
-          async data => await Task.WhenAny(((VeldeDorCall)call).Tags.ToArray().Select(
+          async data => await await Task.WhenAny(((VeldeDorCall)call).Tags.ToArray().Select(
             (kv) => data.ClientWs.Unhold(kv.Value.OriginalId, kv.Value.Tag,
               kv.Value.TransportId))), true);
       }
@@ -637,9 +638,8 @@ namespace Device.VeldeDor
           ToDate = DateTime.Now, FromDate = DateTime.MinValue, Limit = 50, Offset = 0, IService = 3, IServiceType = 3, ShowUnsuccessful = 1
         });
 
-        // ToDictionary throws on a repeated key, so two peers sharing one Tel value make the whole
-        // history fetch fail.
-        var peersByPeerId = data.Peers.ToDictionary(pd => pd.Contact.Tel);
+        // Peers without a number are left out; of peers sharing one Tel value the first is kept.
+        var peersByPeerId = data.Peers.Where(pd => pd.Contact.Tel != null).GroupBy(pd => pd.Contact.Tel).ToDictionary(g => g.Key, g => g.First());
 
         var callHistoryItems = new List<CallHistoryItem>();
         var duplicateControl = new HashSet<DateTime>();

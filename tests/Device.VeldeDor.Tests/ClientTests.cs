@@ -22,10 +22,10 @@ namespace Device.VeldeDor.Tests
                 var page = await client.GetAccountsList(new GetAccountListRequestDto { ICustomer = 7, Limit = 2, Offset = 1 });
                 var extensions = await client.GetExtensionsList(new GetExtensionsListRequestDto { ICustomer = 7 });
 
-                Assert.Equal(3L, all.Total);
-                Assert.Equal(new[] { "alice", "bob", "carol" }, all.AccountList.Select(a => a.Id));
+                Assert.Equal(4L, all.Total);
+                Assert.Equal(new[] { "alice", "bob", "carol", "dave" }, all.AccountList.Select(a => a.Id));
                 Assert.Equal(new[] { ("bob", 202L), ("carol", 203L) }, page.AccountList.Select(a => (a.Id, a.ExtensionId.Value)));
-                Assert.Equal(new[] { "201", "202", "203" }, extensions.ExtensionsList.Select(e => e.Id));
+                Assert.Equal(new[] { "201", "202", "203", "203" }, extensions.ExtensionsList.Select(e => e.Id));
             }
         }
 
@@ -59,7 +59,7 @@ namespace Device.VeldeDor.Tests
             {
                 var list = await client.GetExtensionsList(login.SessionId, "3");
 
-                Assert.Equal(new[] { ("201", "alice@example.com"), ("202", "bob@example.com"), ("203", "carol@example.com") },
+                Assert.Equal(new[] { ("201", "alice@example.com"), ("202", "bob@example.com"), ("203", "carol@example.com"), ("203", "dave@example.com") },
                     list.Select(i => (i.Extension.Id, i.AccountEmail)));
             }
         }

@@ -57,6 +57,13 @@ namespace Device.VeldeDor.Tests
                     (aliceLast.Direction, aliceLast.CallerContact.Tel, aliceLast.CalledContact.Tel, aliceLast.CalledContact.Name, aliceLast.IsAnswered));
                 Assert.Equal((CallDirection.Incoming, "201", "Alice", "202", true),
                     (bobLast.Direction, bobLast.CallerContact.Tel, bobLast.CallerContact.Name, bobLast.CalledContact.Tel, bobLast.IsAnswered));
+
+                // Unloaded, the device heard nothing more; loaded again, its stale call cannot be hung up.
+                var stale = Assert.Single(late.Telephony().CallHub.Calls);
+                await late.Load(late.LoadInfo);
+                await PlatformHelper.Until(() => late.IsReady ? "ready" : null);
+                await Assert.ThrowsAsync<PortaClientException>(() => late.Telephony().Hangup(stale));
+                await late.Unload();
             }
             finally
             {
@@ -104,7 +111,7 @@ namespace Device.VeldeDor.Tests
             {
                 var peers = await ((IPeerFeature)bob.GetFeature(FeatureType.PeerFeature)).FetchPeers();
 
-                Assert.Equal(new[] { ("201", "Alice", "alice@example.com"), ("202", "Bob", "bob@example.com"), ("203", "Carol", "carol@example.com") },
+                Assert.Equal(new[] { ("201", "Alice", "alice@example.com"), ("202", "Bob", "bob@example.com"), ("203", "Carol", "carol@example.com"), ("203", "Dave", "dave@example.com") },
                     peers.Select(p => (p.Contact.Tel, p.Contact.Name, p.Email)));
             }
             finally
@@ -139,6 +146,7 @@ namespace Device.VeldeDor.Tests
                 var connected = await alice.CallIn(CallState.Connected, c => c.Called.Tel == "203");
                 await alice.Telephony().Hangup(connected);
                 await carol.NoCalls();
+                await alice.NoCalls();
             }
             finally
             {
@@ -167,6 +175,7 @@ namespace Device.VeldeDor.Tests
                 Assert.Single(carol.Telephony().CallHub.Calls);
                 await carol.Telephony().Hangup(carolCall);
                 await alice.NoCalls();
+                await carol.NoCalls();
             }
             finally
             {
