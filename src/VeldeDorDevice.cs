@@ -109,96 +109,104 @@ namespace Device.VeldeDor
           DataLogger.Log(this.DeviceType.ToString(), DataDirection.Rx, s);
         })));
 
-        var accountInfo = await client.GetAccountInfo();
-        var username = accountInfo.Info.IAccount;
+        VeldeDorWsClient PortaClientWs = null;
+        try {
+          var accountInfo = await client.GetAccountInfo();
+          var username = accountInfo.Info.IAccount;
 
-        this.SetOwnerContacts(accountInfo, cfg.Extension, cfg.Email);
+          this.SetOwnerContacts(accountInfo, cfg.Extension, cfg.Email);
 
-        var PortaClientWs = new VeldeDorWsClient(client.SessionId, username, cfg.WebSocketUrl, (s) => {
-          DataLogger.Log(this.DeviceType.ToString(), DataDirection.Tx, s);
-        }, (s) => {
-          DataLogger.Log(this.DeviceType.ToString(), DataDirection.Rx, s);
-        });
-        PortaClientWs.MessageHandler = this.OnMessage;
-        PortaClientWs.AnswerMode = VeldeDorSafeLazyBrandingValueExtensions.MobileClientAnswerMode.Value;
+          PortaClientWs = new VeldeDorWsClient(client.SessionId, username, cfg.WebSocketUrl, (s) => {
+            DataLogger.Log(this.DeviceType.ToString(), DataDirection.Tx, s);
+          }, (s) => {
+            DataLogger.Log(this.DeviceType.ToString(), DataDirection.Rx, s);
+          });
+          PortaClientWs.MessageHandler = this.OnMessage;
+          PortaClientWs.AnswerMode = VeldeDorSafeLazyBrandingValueExtensions.MobileClientAnswerMode.Value;
 
-        await PortaClientWs.Connect();
+          await PortaClientWs.Connect();
 
-        // Versions are tried from the highest enum value down; the first one whose subscription
-        // succeeds is kept and every failure is swallowed, so only total failure stops the
-        // keep-alive.
-        var clientCandidates = Enum.GetValues(typeof(VeldeDorWsClient.ApiVersion)).Cast<VeldeDorWsClient.ApiVersion>().OrderByDescending(r => r);
-        this.apiVersion = null;
-        foreach (var candidate in clientCandidates)
-        {
+          // Versions are tried from the highest enum value down; the first one whose subscription
+          // succeeds is kept and every failure is swallowed, so only total failure stops the
+          // keep-alive.
+          var clientCandidates = Enum.GetValues(typeof(VeldeDorWsClient.ApiVersion)).Cast<VeldeDorWsClient.ApiVersion>().OrderByDescending(r => r);
+          this.apiVersion = null;
+          foreach (var candidate in clientCandidates)
+          {
+            try
+            {
+              if (!await PortaClientWs.SubscribeCallControl(candidate, VeldeDorWsClient.Methods.EnableApiNotifications, VeldeDorWsClient.Events.CallControlNotifications)) {
+                throw new VeldeDorDeviceException("SubscribeCallControl failed");
+              }
+
+              // apiVersion lives on the device, not on DeviceData; it is cleared before the loop, so
+              // a version found on an earlier connect cannot pass the check below.
+              this.apiVersion = candidate;
+              break;
+            }
+            catch (Exception) { }
+          }
+
+          if (!this.apiVersion.HasValue)
+          {
+            throw new TerminateKeepAliveException(
+              "Cannot determine VeldeDor ApiVersion", null);
+          }
+
           try
           {
-            if (!await PortaClientWs.SubscribeCallControl(candidate, VeldeDorWsClient.Methods.EnableApiNotifications, VeldeDorWsClient.Events.CallControlNotifications)) {
-              throw new VeldeDorDeviceException("SubscribeCallControl failed");
-            }
-
-            // apiVersion lives on the device, not on DeviceData; it is cleared before the loop, so
-            // a version found on an earlier connect cannot pass the check below.
-            this.apiVersion = candidate;
-            break;
+            await PortaClientWs.SnapshotCallControl();
           }
-          catch (Exception) { }
-        }
-
-        if (!this.apiVersion.HasValue)
-        {
-          throw new TerminateKeepAliveException(
-            "Cannot determine VeldeDor ApiVersion", null);
-        }
-
-        try
-        {
-          await PortaClientWs.SnapshotCallControl();
-        }
-        catch (Exception)
-        {
-          throw new TerminateKeepAliveException("Cannot determine VeldeDor ApiVersion", null);
-        }
-
-        var peers = new Peer[] {};
-        VeldeDorSupplementaryClient legacyClient = null;
-
-        // The supplementary extension list is optional; if it fails the device still connects,
-        // with an empty peer list.
-        if (VeldeDorSafeLazyBrandingValueExtensions.UseSupplementaryClient.Value) {
-          try {
-            legacyClient = VeldeDorSafeLazyBrandingValueExtensions.CreateSupplementaryClient(cfg.Uri, cfg.OwnerId);
-            var peersList = await legacyClient.GetExtensionsList(client.SessionId,
-              cfg.OwnerId);
-            peers = peersList.Select(p => p.ToPeer(this, cfg.OwnerClientId)).ToArray();
-          }
-          catch (Exception e) {
-            Logger.Exception(e, "Cannot fetch extensions list");
-          }
-        } else {
-          // Only the first 250 contacts that have extensions are loaded.
-          var getPeersContactListRequest = new GetPeersContactListRequestDto
+          catch (Exception)
           {
-            Limit = 250, Offset = 0, IAccount = username, OnlyWithExtensions = 1
+            throw new TerminateKeepAliveException("Cannot determine VeldeDor ApiVersion", null);
+          }
+
+          var peers = new Peer[] {};
+          VeldeDorSupplementaryClient legacyClient = null;
+
+          // The supplementary extension list is optional; if it fails the device still connects,
+          // with an empty peer list.
+          if (VeldeDorSafeLazyBrandingValueExtensions.UseSupplementaryClient.Value) {
+            try {
+              legacyClient = VeldeDorSafeLazyBrandingValueExtensions.CreateSupplementaryClient(cfg.Uri, cfg.OwnerId);
+              var peersList = await legacyClient.GetExtensionsList(client.SessionId,
+                cfg.OwnerId);
+              peers = peersList.Select(p => p.ToPeer(this, cfg.OwnerClientId)).ToArray();
+            }
+            catch (Exception e) {
+              Logger.Exception(e, "Cannot fetch extensions list");
+            }
+          } else {
+            // Only the first 250 contacts that have extensions are loaded.
+            var getPeersContactListRequest = new GetPeersContactListRequestDto
+            {
+              Limit = 250, Offset = 0, IAccount = username, OnlyWithExtensions = 1
+            };
+            var getPeersContactListResponse =
+              await client.GetPeersContactList(getPeersContactListRequest);
+
+            peers = getPeersContactListResponse.PeersContactsList
+                    .Select(p => p.ToPeer(this, cfg.OwnerClientId))
+                    .ToArray();
+          }
+
+          // The device is marked ready before the new DeviceData is returned and stored.
+          this.ReadyState(true);
+
+          var data = new DeviceData(client, PortaClientWs, legacyClient,
+            this.apiVersion.Value, cfg)
+          {
+            Peers = peers
           };
-          var getPeersContactListResponse =
-            await client.GetPeersContactList(getPeersContactListRequest);
 
-          peers = getPeersContactListResponse.PeersContactsList
-                  .Select(p => p.ToPeer(this, cfg.OwnerClientId))
-                  .ToArray();
+          return data;
+        } catch {
+          // A failed connect closes the clients it made, so no websocket is left open behind it.
+          PortaClientWs?.Dispose();
+          client.Dispose();
+          throw;
         }
-
-        // The device is marked ready before the new DeviceData is returned and stored.
-        this.ReadyState(true);
-
-        var data = new DeviceData(client, PortaClientWs, legacyClient,
-          this.apiVersion.Value, cfg)
-        {
-          Peers = peers
-        };
-
-        return data;
       });
     }
 
